@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model
+{
+    /// <summary>
+    /// COM vmesnik IObjectSafety, s katerim brskalnik preveri, ali sme skripta klicati kontrolo.
+    /// </summary>
+    [ComImport]
+    [Guid("CB5BDC81-93C1-11CF-8F20-00805F2CD064")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IObjectSaftey
+    {
+        [PreserveSig]
+        int GetInterfaceSafetyOptions(ref Guid riid, ref int pdwSupportedOptions, ref int pdwEnabledOptions);
+
+        [PreserveSig]
+        int SetInterfaceSafetyOptions(ref Guid riid, int dwOptionSetMask, int dwEnabledOptions);
+    }
+}

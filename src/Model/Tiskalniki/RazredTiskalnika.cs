@@ -1,0 +1,7 @@
+namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tiskalniki
+{
+    public enum RazredTiskalnika
+    {
+        DPL
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tiskalniki
+{
+    public enum TipPeriferije
+    {
+        Tiskalnik,
+        TermalniTiskalnik,
+        Tehtnica
+    }
+}

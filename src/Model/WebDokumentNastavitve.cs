@@ -1,0 +1,9 @@
+using System;
+
+namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model
+{
+    [Serializable]
+    public class WebDokumentNastavitve
+    {
+    }
+}
