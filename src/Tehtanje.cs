@@ -25,11 +25,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
 
         // If the class supports IObjectSafety, you should define constants for every com interface GUID that it can support
         // Guids below match scripting.idl
-        private const string _IID_IDispatch = "{00020400-0000-0000-C000-000000000046}";
+        private const string _IID_IDispatch = "{00020400-0000-0000-c000-000000000046}";
         private const string _IID_IDispatchEx = "{a6ef9860-c720-11d0-9337-00a0c90dcaa9}";
-        private const string _IID_IPersistStorage = "{0000010A-0000-0000-C000-000000000046}";
-        private const string _IID_IPersistStream = "{00000109-0000-0000-C000-000000000046}";
-        private const string _IID_IPersistPropertyBag = "{37D84F60-42CB-11CE-8135-00AA004BB851}";
+        private const string _IID_IPersistStorage = "{0000010a-0000-0000-c000-000000000046}";
+        private const string _IID_IPersistStream = "{00000109-0000-0000-c000-000000000046}";
+        private const string _IID_IPersistPropertyBag = "{37d84f60-42cb-11ce-8135-00aa004bb851}";
 
         // Implements IObjectSafety This is the bit in IObjectSafety that is used to determine if client-side script can call functions in the object, 
         // even when those functions aren't marked “safe for scripting”. 
