@@ -27,14 +27,14 @@ if [ ! -e "/tmp/.X11-unix/X${DISPLAY#:}" ]; then
     Xvfb "$DISPLAY" -screen 0 1280x1024x24 >/dev/null 2>&1 &
 fi
 
-pgrep -x cupsd >/dev/null || cupsd
-for i in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.2; done
+lpstat -r | grep -qx "scheduler is running" || cupsd
+for i in $(seq 50); do lpstat -r | grep -qx "scheduler is running" && break; sleep 0.2; done
 vrata=9101
 for tiskalnik in Datamax Pisarna; do
     if ! pgrep -f "TCP-LISTEN:$vrata," >/dev/null; then
         setsid socat "TCP-LISTEN:$vrata,bind=127.0.0.1,reuseaddr,fork" "OPEN:$TISKALNIKI/$tiskalnik,creat,append" </dev/null >/dev/null 2>&1 &
     fi
-    lpadmin -p "$tiskalnik" -E -v "socket://127.0.0.1:$vrata" -m raw 2>/dev/null
+    lpadmin -p "$tiskalnik" -E -v "socket://127.0.0.1:$vrata" -m raw
     vrata=$((vrata + 1))
 done
 
