@@ -22,9 +22,11 @@ mkdir -p "$bin" "$TISKALNIKI"
 gcc -shared -fPIC -O2 -o "$bin/libwinspool.Drv.so" "$koren/stubs/winspool.c"
 gcc -shared -fPIC -O2 -o "$bin/libpty_ioctl.so" "$koren/stubs/pty_ioctl.c" -ldl
 
-export DISPLAY="${DISPLAY:-:99}"
-if [ ! -e "/tmp/.X11-unix/X${DISPLAY#:}" ]; then
-    Xvfb "$DISPLAY" -screen 0 1280x1024x24 >/dev/null 2>&1 &
+# An X socket can outlive its server, so ask the display itself; if none answers, Xvfb takes a free one.
+if [ -z "${DISPLAY:-}" ] || ! socat -u OPEN:/dev/null "UNIX-CONNECT:/tmp/.X11-unix/X${DISPLAY#:}" 2>/dev/null; then
+    Xvfb -displayfd 3 -screen 0 1280x1024x24 3>"$bin/zaslon" >/dev/null 2>&1 &
+    for i in $(seq 50); do [ -s "$bin/zaslon" ] && break; sleep 0.2; done
+    export DISPLAY=":$(cat "$bin/zaslon")"
 fi
 
 lpstat -r | grep -qx "scheduler is running" || cupsd
@@ -40,5 +42,4 @@ done
 
 export LD_LIBRARY_PATH="$bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export LD_PRELOAD="$bin/libpty_ioctl.so"
-for i in $(seq 50); do [ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] && break; sleep 0.2; done
 exec "$@"
