@@ -66,12 +66,15 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             _sistemskoImeTiskalnika = aImeTiskalnika;
             byte[] vsebina = PostProcesirajBinarno(aVsebina);
 
-            int magnitude = Marshal.SizeOf(vsebina[0]) * vsebina.Length;
+            int magnitude = Marshal.SizeOf(typeof(byte)) * vsebina.Length;
             IntPtr unmanagedPointer = Marshal.AllocHGlobal(magnitude);
             try
             {
                 Marshal.Copy(vsebina, 0, unmanagedPointer, vsebina.Length);
-                RawPrinterHelper.SendBytesToPrinter(aImeTiskalnika, unmanagedPointer, vsebina.Length);
+                for (int i = 0; i < Math.Max(aSteviloKopij, 1); i++)
+                {
+                    RawPrinterHelper.SendBytesToPrinter(aImeTiskalnika, unmanagedPointer, vsebina.Length);
+                }
             }
             finally
             {
@@ -106,8 +109,17 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                             {
                                 code += Convert.ToChar(aIzvor[j]);
                             }
-                            stream.WriteByte(byte.Parse(code));
-                            i = indexsemikolona;
+                            byte koda;
+                            if (byte.TryParse(code, out koda))
+                            {
+                                stream.WriteByte(koda);
+                                i = indexsemikolona;
+                            }
+                            else
+                            {
+                                //ni stevilska koda
+                                stream.WriteByte(aIzvor[i]);
+                            }
                         }
                         else
                         {

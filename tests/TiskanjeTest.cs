@@ -27,18 +27,18 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Tests
         }
 
         [Fact]
-        public void TiskajPosljeVsakDokumentSvojemuTiskalnikuInPretvoriEscKode()
+        public void TiskajPosljeVsakDokumentSvojemuTiskalnikuVStKopijInPretvoriEscKode()
         {
             string lOznaka = Guid.NewGuid().ToString("N");
             long lDatamax = Dolzina("Datamax"), lPisarna = Dolzina("Pisarna");
             WebDokumentIzpisi lIzpisi = new WebDokumentIzpisi();
             lIzpisi.Dokumenti.Add(new WebDokument { Vsebina = Encoding.ASCII.GetBytes(lOznaka + "##27;L#1##2"), SistemskoImeTiskalnika = "Datamax", StKopij = 1 });
-            lIzpisi.Dokumenti.Add(new WebDokument { Vsebina = Encoding.ASCII.GetBytes("Pisarna " + lOznaka), SistemskoImeTiskalnika = "Pisarna", StKopij = 1 });
+            lIzpisi.Dokumenti.Add(new WebDokument { Vsebina = Encoding.ASCII.GetBytes("Pisarna " + lOznaka), SistemskoImeTiskalnika = "Pisarna", StKopij = 2 });
 
             new Tiskanje().Tiskaj(SerializerHelper.SerializeBase64(lIzpisi));
 
             Assert.Equal(Encoding.ASCII.GetBytes(lOznaka + "\x1bL#1##2"), Prejeto("Datamax", lDatamax, lOznaka.Length + 7));
-            Assert.Equal(Encoding.ASCII.GetBytes("Pisarna " + lOznaka), Prejeto("Pisarna", lPisarna, lOznaka.Length + 8));
+            Assert.Equal(Encoding.ASCII.GetBytes("Pisarna " + lOznaka + "Pisarna " + lOznaka), Prejeto("Pisarna", lPisarna, 2 * (lOznaka.Length + 8)));
         }
 
         [Fact]
