@@ -37,6 +37,7 @@ namespace Primer
                     lTehtanje.ZacniTehtaj();
                     Console.WriteLine("Vrednost: " + lTehtanje.Vrednost);
                     Console.WriteLine("TehtanjeOk: " + lTehtanje.TehtanjeOk);
+                    Console.WriteLine("RocnoTehtanje: " + lTehtanje.RocnoTehtanje);
                     break;
                 case "Tiskanje.VrniSistemskeTiskalnike":
                     Console.WriteLine(new Tiskanje().VrniSistemskeTiskalnike());

@@ -146,6 +146,10 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         private string _buffer;
         public string Tehtaj()
         {
+            if (_SerialPort == null)
+            {
+                return _Vrednost;
+            }
 
             switch (_tehtnicaNaziv)
             {
@@ -197,7 +201,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 }
             }
 
-            if (strSettings != null)
+            if (!string.IsNullOrEmpty(strSettings))
             {
                 if (_tehtnicaNaziv != null)
                 {
@@ -210,7 +214,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                     }
                 }
 
-                if (_settingsLibelaELSI != null)
+                if (_tehtnicaNaziv == "LibelaELSI" && _settingsLibelaELSI != null)
                 {
                     if (_settingsLibelaELSI.PortName != string.Empty)
                     {
@@ -241,7 +245,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 }
 
 
-                if (_settingsMettlerToledoViperSW3 != null)
+                if (_tehtnicaNaziv == "MettlerToledoViperSW3" && _settingsMettlerToledoViperSW3 != null)
                 {
                     if (_settingsMettlerToledoViperSW3.PortName != string.Empty)
                     {

@@ -53,5 +53,22 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Tests
                 }
             }
         }
+
+        [Theory]
+        [InlineData(TipPeriferije.Tiskalnik, "Pisarna", "<TiskalnikSettings />", true)]
+        [InlineData(TipPeriferije.Tehtnica, "LibelaELSI", "<LibelaELSISettings PortName=\"\" />", false)]
+        public void ZacniTehtajBrezVratTehtniceNePrebere(TipPeriferije aTip, string aSistemskoIme, string aNastavitve, bool aRocnoTehtanje)
+        {
+            WebNastavitve lNastavitve = new WebNastavitve();
+            lNastavitve.PeriferneNaprave.Add(new PerifernaNaprava { TipPeriferije = aTip, SistemskoIme = aSistemskoIme, Nastavitve = aNastavitve });
+            Tehtanje._SerialPort = null;
+            Tehtanje lTehtanje = new Tehtanje();
+            lTehtanje.PodajNastavitve(SerializerHelper.SerializeBase64(lNastavitve));
+
+            lTehtanje.ZacniTehtaj();
+
+            Assert.Null(lTehtanje.Vrednost);
+            Assert.Equal(aRocnoTehtanje, lTehtanje.RocnoTehtanje);
+        }
     }
 }
