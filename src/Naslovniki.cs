@@ -60,6 +60,8 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         {
             string xmlStr;
             StreamReader sr = new StreamReader(aFilename, Encoding.GetEncoding("Windows-1250"), true);
+            _naslovnikiDS = new NaslovnikDS();
+            _naslovnikiDSNepravilni = new NaslovnikDS();
             if (_naslovnikiDS.Tables.Count < 1)
             {
                 NaslovnikDS.NaslovnikDTDataTable lNaslovnik = new NaslovnikDS.NaslovnikDTDataTable();
@@ -73,7 +75,8 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             while ((xmlStr = sr.ReadLine()) != null)
             {
                 string[] NizString = xmlStr.Split(';');
-                if (NizString.Length > 0)
+                Array.Resize(ref NizString, 11);
+                if (xmlStr.Length > 0)
                 {
                     string lTelefonskaSt = string.Empty;
                     string lEmail = string.Empty;
