@@ -16,7 +16,7 @@ using System.Runtime.InteropServices;
 namespace ZENRIVAN.WebPostnoOkence.ActiveX
 {
     [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual), ProgId("ZENRIVAN.WebPostnoOkence.ActiveX.Naslovniki"), Guid("3EC9BC36-61DF-4fda-A9A8-785FA4D71394")]
-    public class Naslovniki : Model.IObjectSaftey
+    public class Naslovniki : Model.IObjectSafety
     {
         NaslovnikDS _naslovnikiDS = new NaslovnikDS();
         NaslovnikDS _naslovnikiDSNepravilni = new NaslovnikDS();

@@ -13,7 +13,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [ComVisible(true)]
     [ProgId("ZENRIVAN.WebPostnoOkence.ActiveX.OddajaPosiljk")]
-    public class OddajaPosiljk : IObjectSaftey
+    public class OddajaPosiljk : IObjectSafety
     {
         private const string _IID_IDispatch = "{00020400-0000-0000-c000-000000000046}";
         private const string _IID_IDispatchEx = "{a6ef9860-c720-11d0-9337-00a0c90dcaa9}";

@@ -8,7 +8,7 @@ using ZENRIVAN.WebPostnoOkence.ActiveX.UI;
 namespace ZENRIVAN.WebPostnoOkence.ActiveX
 {
     [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual), ProgId("ZENRIVAN.WebPostnoOkence.ActiveX.Predogled"), Guid("5788C52D-3086-4937-B836-297106970C49")]
-    public class Predogled : Model.IObjectSaftey
+    public class Predogled : Model.IObjectSafety
     {
 
         private bool _fSafeForScripting = true;

@@ -16,7 +16,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [Guid("12B53966-5622-4f3e-98DA-89A604C5729A")]
     [ProgId("PS.WebPostnoOkence.ActiveX.Tehtanje")]
-    public class Tehtanje : Model.IObjectSaftey
+    public class Tehtanje : Model.IObjectSafety
     {
         private const string COMMAND_TERMINATOR = "\n";
         private const string WeightResponse = "Weight=";                //Response from scale 

@@ -15,7 +15,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [ComVisible(true)]
     [ProgId("ZENRIVAN.WebPostnoOkence.ActiveX.Tiskanje")]
-    public class Tiskanje : IObjectSaftey
+    public class Tiskanje : IObjectSafety
     {
         private string _sistemskoImeTiskalnika;
         public string SistemskoImeTiskalnika

@@ -19,7 +19,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Tests
         [InlineData(typeof(Predogled))]
         public void ObjectSafetyDovoliSkriptoInPodatke(Type aKontrola)
         {
-            IObjectSaftey lVarnost = (IObjectSaftey)Activator.CreateInstance(aKontrola);
+            IObjectSafety lVarnost = (IObjectSafety)Activator.CreateInstance(aKontrola);
             int lPodprto = 0, lOmogoceno = 0;
 
             Guid lIDispatch = new Guid("00020400-0000-0000-C000-000000000046");

@@ -9,7 +9,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model
     [ComImport]
     [Guid("CB5BDC81-93C1-11CF-8F20-00805F2CD064")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface IObjectSaftey
+    public interface IObjectSafety
     {
         [PreserveSig]
         int GetInterfaceSafetyOptions(ref Guid riid, ref int pdwSupportedOptions, ref int pdwEnabledOptions);
