@@ -52,13 +52,12 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         string UTF8ByteArrayToString(Byte[] characters)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            String constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
 
         private NaslovnikDS NaloziNaslovnik(string aFilename)
         {
-            string xmlStr;
+            string vrstica;
             StreamReader sr = new StreamReader(aFilename, Encoding.GetEncoding("Windows-1250"), true);
             _naslovnikiDS = new NaslovnikDS();
             _naslovnikiDSNepravilni = new NaslovnikDS();
@@ -72,11 +71,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 NaslovnikDS.NaslovnikDTDataTable lNaslovniknOP = new NaslovnikDS.NaslovnikDTDataTable();
                 _naslovnikiDS.Tables.Add(lNaslovniknOP);
             }
-            while ((xmlStr = sr.ReadLine()) != null)
+            while ((vrstica = sr.ReadLine()) != null)
             {
-                string[] NizString = xmlStr.Split(';');
+                string[] NizString = vrstica.Split(';');
                 Array.Resize(ref NizString, 11);
-                if (xmlStr.Length > 0)
+                if (vrstica.Length > 0)
                 {
                     string lTelefonskaSt = string.Empty;
                     string lEmail = string.Empty;
@@ -158,12 +157,12 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             return _naslovnikiDS;
         }
 
-        private string Split(string aUporabnik)
+        private string OdstraniDomeno(string aUporabnik)
         {
-            string[] Uporabnik1 = aUporabnik.Split('\\');
-            foreach (string Naslovnik in Uporabnik1)
+            string[] deli = aUporabnik.Split('\\');
+            foreach (string del in deli)
             {
-                aUporabnik = Naslovnik.Trim();
+                aUporabnik = del.Trim();
             }
             return aUporabnik;
         }
@@ -171,7 +170,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         private NaslovnikDS PreberiCSV()
         {
             string uporabnik = WindowsIdentity.GetCurrent().Name;
-            string username = Split(uporabnik);
+            string username = OdstraniDomeno(uporabnik);
             OpenFileDialog openFileDialog1 = new OpenFileDialog();
 
             openFileDialog1.Filter = "CSV datoteke|*.csv";
@@ -184,14 +183,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         {
             try
             {
-                String XmlizedString = null;
                 MemoryStream memoryStream = new MemoryStream();
                 XmlSerializer xs = new XmlSerializer(typeof(NaslovnikDS));
                 XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
                 xs.Serialize(xmlTextWriter, pObject);
-                memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-                XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
-                return XmlizedString;
+                return UTF8ByteArrayToString(memoryStream.ToArray());
             }
             catch (Exception Exc)
             {
@@ -206,12 +202,10 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
 
             if (_naslovnikiDS != null)
             {
-                string lrtnZapComprehensiveResponse = String.Empty;
                 StringWriter lStringWriter = new StringWriter();
                 _naslovnikiDS.WriteXml(lStringWriter);
-                lrtnZapComprehensiveResponse = lStringWriter.ToString();
 
-                return lrtnZapComprehensiveResponse;
+                return lStringWriter.ToString();
             }
             else
             {
