@@ -103,7 +103,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         private MettlerToledoSettings _settings;
 
 
-        public ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice.MettlerToledoSettings Settings
+        public MettlerToledoSettings Settings
         {
             get { return _settings; }
             set { _settings = value; }
@@ -112,7 +112,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         private MettlerToledoViperSW3Setting _settingsMettlerToledoViperSW3;
 
 
-        public ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice.MettlerToledoViperSW3Setting SettingsMettlerToledoViperSW3
+        public MettlerToledoViperSW3Setting SettingsMettlerToledoViperSW3
         {
             get { return _settingsMettlerToledoViperSW3; }
             set { _settingsMettlerToledoViperSW3 = value; }
@@ -218,7 +218,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 {
                     if (_settingsLibelaELSI.PortName != string.Empty)
                     {
-                        _SerialPort = new System.IO.Ports.SerialPort(_settingsLibelaELSI.PortName, _settingsLibelaELSI.BaudRate, _settingsLibelaELSI.Parity, _settingsLibelaELSI.DataBits, _settingsLibelaELSI.StopBits);
+                        _SerialPort = new SerialPort(_settingsLibelaELSI.PortName, _settingsLibelaELSI.BaudRate, _settingsLibelaELSI.Parity, _settingsLibelaELSI.DataBits, _settingsLibelaELSI.StopBits);
                         _SerialPort.ReadTimeout = 100;
                         _rocnoTehtanje = false;
                     }
@@ -231,7 +231,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                     _settings = (MettlerToledoSettings)xmlSerializer.Deserialize(stringReader);
                     if (_settings.PortName != string.Empty)
                     {
-                        _SerialPort = new System.IO.Ports.SerialPort(_settings.PortName, _settings.BaudRate, _settings.Parity, _settings.DataBits, _settings.StopBits);
+                        _SerialPort = new SerialPort(_settings.PortName, _settings.BaudRate, _settings.Parity, _settings.DataBits, _settings.StopBits);
                         _SerialPort.ReadTimeout = 100;
                         _rocnoTehtanje = false;
                     }
@@ -249,7 +249,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 {
                     if (_settingsMettlerToledoViperSW3.PortName != string.Empty)
                     {
-                        _SerialPort = new System.IO.Ports.SerialPort(_settingsMettlerToledoViperSW3.PortName, _settingsMettlerToledoViperSW3.BaudRate, _settingsMettlerToledoViperSW3.Parity, _settingsMettlerToledoViperSW3.DataBits, _settingsMettlerToledoViperSW3.StopBits);
+                        _SerialPort = new SerialPort(_settingsMettlerToledoViperSW3.PortName, _settingsMettlerToledoViperSW3.BaudRate, _settingsMettlerToledoViperSW3.Parity, _settingsMettlerToledoViperSW3.DataBits, _settingsMettlerToledoViperSW3.StopBits);
                         _SerialPort.ReadTimeout = 100;
                         _rocnoTehtanje = false;
                     }
@@ -297,9 +297,9 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         
             string[] vrstaTehtanja = aVrednost.Split(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '.', '\r', '\n' });
 
-            foreach (string string1 in vrstaTehtanja)
+            foreach (string del in vrstaTehtanja)
             {
-                string trim = string1.Trim();
+                string trim = del.Trim();
 
                 switch (trim)
                 {
@@ -320,14 +320,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             string[] teza = Regex.Split(aVrednost, "[^0-9\\.]+");
 
             string value = string.Empty;
-            string replace = string.Empty;
-            foreach (string string1 in teza)
+            foreach (string del in teza)
             {
-                if (!string.IsNullOrEmpty(string1))
+                if (!string.IsNullOrEmpty(del))
                 {
-                    value = string1;
-                    replace = value.Replace('.', ',');
-                    value = replace;
+                    value = del.Replace('.', ',');
                 }
             }
 
@@ -342,9 +339,9 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             {
                 string[] vrstaTehtanja = aVrednost.Split(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'g' });
 
-                foreach (string string1 in vrstaTehtanja)
+                foreach (string del in vrstaTehtanja)
                 {
-                    string trim = string1.Trim();
+                    string trim = del.Trim();
 
                     switch (trim)
                     {
@@ -360,11 +357,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
                 string[] teza = Regex.Split(aVrednost, "[^0-9\\.]+");
 
                 string value = string.Empty;                
-                foreach (string string1 in teza)
+                foreach (string del in teza)
                 {
-                    if (!string.IsNullOrEmpty(string1))
+                    if (!string.IsNullOrEmpty(del))
                     {
-                        value = string1;                       
+                        value = del;                       
                     }
                 }
 
@@ -384,9 +381,9 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
             {
                 string[] vrstaTehtanja = aVrednost.Split(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'g' });
 
-                foreach (string string1 in vrstaTehtanja)
+                foreach (string del in vrstaTehtanja)
                 {
-                    string trim = string1.Trim();
+                    string trim = del.Trim();
 
                     switch (trim)
                     {
@@ -401,11 +398,11 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
 
                 string[] teza = Regex.Split(aVrednost, "[^0-9\\.]+");
 
-                foreach (string string1 in teza)
+                foreach (string del in teza)
                 {
-                    if (string1 != "")
+                    if (del != "")
                     {
-                        aVrednost = string1.Trim();
+                        aVrednost = del.Trim();
                     }
                 }
                 _Vrednost = aVrednost;
