@@ -114,8 +114,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice
         public XmlDocument Serialize(object aObject)
         {
             XmlSerializer xs = new XmlSerializer(aObject.GetType());
-            string utf16 = "";
-            StringBuilder sb = new StringBuilder(utf16);
+            StringBuilder sb = new StringBuilder();
             System.IO.StringWriter stringWriter = new System.IO.StringWriter(sb);
 
             xs.Serialize(stringWriter, aObject);
@@ -134,9 +133,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice
                 XmlNodeReader nreader = new XmlNodeReader(aNastavitve.DocumentElement);
                 XmlSerializer xs = new XmlSerializer(nastavitve.GetType());
 
-                object o = xs.Deserialize(nreader);
-
-                return (LibelaELSISettings)o;
+                return xs.Deserialize(nreader);
             }
             else
                 return null;

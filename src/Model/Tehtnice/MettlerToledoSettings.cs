@@ -77,8 +77,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice
         {
             XmlSerializer lXsSubmit = new XmlSerializer(aObject.GetType());
 
-            var lXml = "";
-            var lSb = new System.Text.StringBuilder(lXml);
+            var lSb = new System.Text.StringBuilder();
             var lSw = new StringWriter(lSb);
             lXsSubmit.Serialize(lSw, aObject);
 
@@ -100,9 +99,7 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX.Model.Tehtnice
 
                 XmlSerializer lXs = new XmlSerializer(lSettings.GetType());
 
-                var lO = lXs.Deserialize(lNr);
-
-                return (MettlerToledoSettings)lO;
+                return lXs.Deserialize(lNr);
             }
             else
                 return null;
