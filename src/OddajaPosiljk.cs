@@ -34,9 +34,8 @@ namespace ZENRIVAN.WebPostnoOkence.ActiveX
         public string VrniXml()
         {
             List<string> paket = PreberiDatoteko();
-            string xmlPaket = SerializerHelper.SerializeBase64(paket);
 
-            return (xmlPaket != null) ? xmlPaket : null;
+            return SerializerHelper.SerializeBase64(paket);
         }
 
         public List<string> PreberiDatoteko()
